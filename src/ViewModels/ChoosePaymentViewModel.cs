@@ -1,0 +1,20 @@
+using Newtonsoft.Json;
+using Path = BRANOBEX.Models.Path;
+using Application = System.Windows.Application;
+using System.IO;
+using System.Windows;
+using BRANOBEX.Models;
+using BRANOBEX.Utilities;
+
+namespace BRANOBEX.ViewModels
+{
+    /// <summary>
+    /// This view model adds nothing to ViewModelBase.
+    /// </summary>
+    public class ChoosePaymentViewModel : ViewModelBase
+    {
+        public ChoosePaymentViewModel()
+        {
+        }
+    }
+}

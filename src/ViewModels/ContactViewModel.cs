@@ -1,0 +1,26 @@
+using BRANOBEX.Models;
+using BRANOBEX.Utilities;
+using Newtonsoft.Json;
+using Application = System.Windows.Application;
+using System.IO;
+using System.Windows.Controls;
+using System.Windows;
+using System.Windows.Threading;
+using SystemWindows = System.Windows;
+using Account = BRANOBEX.Models.Account;
+using Path = System.IO.Path;
+using System.IO.Ports;
+using System.Runtime.ExceptionServices;
+
+namespace BRANOBEX.ViewModels
+{
+    /// <summary>
+    /// This view model holds no members of its own beyond those in ViewModelBase.
+    /// </summary>
+    public class ContactViewModel : ViewModelBase
+    {
+        public ContactViewModel()
+        {
+        }
+    }
+}

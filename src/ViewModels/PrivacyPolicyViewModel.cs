@@ -1,0 +1,15 @@
+using BRANOBEX.Utilities;
+
+namespace BRANOBEX.ViewModels
+{
+    /// <summary>
+    /// Empty page model; it exists only so the view can pick its template.
+    /// </summary>
+    public class PrivacyPolicyViewModel : ViewModelBase
+    {
+        public PrivacyPolicyViewModel()
+        {
+        }
+
+    }
+}
