@@ -34,6 +34,31 @@ namespace BRANOBEX.Models
         public string accessToken { get; set; }
     }
 
+    /// <summary>
+    /// The signed-in account in a login reply. Login copies these into Common's user fields.
+    /// </summary>
+    public class User
+    {
+        public string id { get; set; }
+        public string accountId { get; set; }
+        public string name { get; set; }
+        public string email { get; set; }
+        public string ownReferCode { get; set; }
+    }
+
+    /// <summary>
+    /// Request body for register, login, logout and remove-device; each sends the fields it needs.
+    /// </summary>
+    public class UserObj
+    {
+        public string name { get; set; }
+        public int osType { get; set; }
+        public string deviceName { get; set; }
+        public string deviceId { get; set; }
+        public string password { get; set; }
+        public string referCode { get; set; }
+    }
+
     public class ResponseAnnouncementObj
     {
 
@@ -308,6 +333,14 @@ namespace BRANOBEX.Models
         public string createdAt { get; set; } = "";
         public int activeUser { get; set; } = 0;
         public int signalCount { get; set; } = 0;
+    }
+    /// <summary>
+    /// A server by slug: config is the AES-encrypted OpenVPN config, written to serverIp.ovpn.
+    /// </summary>
+    public class ServerDetailObjBySlug
+    {
+        public string config { get; set; }
+        public string serverIp { get; set; }
     }
     public class ResponseServerObj
     {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Threading;
 using SystemWindows = System.Windows;
-using Account = BRANOBEX.Models.Account;
 using Path = System.IO.Path;
 using System.IO.Ports;
 using System.Runtime.ExceptionServices;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Path = BRANOBEX.Models.Path;
 using Application = System.Windows.Application;
 using System.IO;
 using System.Windows;

@@ -1,4 +1,3 @@
-using BRANOBEX.Services;
 using BRANOBEX.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
