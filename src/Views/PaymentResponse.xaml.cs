@@ -26,7 +26,7 @@ namespace BRANOBEX.Views
                     lblPaymentMethod.Content =Utilities.Common.paymentmethoddesr_paypal;
                 }else if (Utilities.Common.paymentmethod == 2)
                 {
-                    lblPaymentMethod.Content = Utilities.Common.paymentmethod_alipay;
+                    lblPaymentMethod.Content = Utilities.Common.paymentmethoddesr_alipay;
                 }
                 else if (Utilities.Common.paymentmethod == 3)
                 {

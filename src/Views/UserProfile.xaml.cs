@@ -155,6 +155,7 @@ namespace BRANOBEX.Views
 
         private void timeBtn_Click(object sender, RoutedEventArgs e)
         {
+            timeImgBtn_MouseDown(sender, null);
         }
 
         private void packageBtn_Click(object sender, RoutedEventArgs e)
@@ -166,6 +167,7 @@ namespace BRANOBEX.Views
 
         private void deviceBtn_Click(object sender, RoutedEventArgs e)
         {
+            GoToDevicesBtn_MouseDown(sender, null);
         }
 
         /// <summary>
