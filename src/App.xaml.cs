@@ -113,6 +113,9 @@ namespace BRANOBEX
         {
             try
             {
+                // The API server and the payment gateway are read from App.config.
+                Common.API_SERVER = System.Configuration.ConfigurationManager.AppSettings["ApiServer"];
+                Common.checktransactionURL_alipayandwechatpay = System.Configuration.ConfigurationManager.AppSettings["PaymentGateway"];
                 Common.Set_LanguageDictionary(Common.Language);
                 bool createdNew;
                 // The first copy gets createdNew = true and owns the mutex. Without a Global\
