@@ -100,7 +100,7 @@ namespace BRANOBEX
             string password = txtPassword.Password.ToString();
             UserObj userReg = new UserObj();
             userReg.name = txtUserName.Text.ToString();
-            userReg.osType = 1;
+            userReg.osType = 3;
             userReg.deviceName = deviceName;
             userReg.deviceId = deviceId;
             userReg.password=txtPassword.Password.ToString();
