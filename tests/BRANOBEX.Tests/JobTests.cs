@@ -139,7 +139,9 @@ namespace BRANOBEX.Tests
         {
             SignUpAndLogIn();
             Common.customerSupportLink = "";
+            Common.IsVIP = true;
             Common.IsPackageExpired = false;
+            Common.UserPackageType = "";
 
             UserProfileObj profile = Common.Request_UserProfile_API();
             HomeObj home = Common.Request_Home_API();
