@@ -49,12 +49,6 @@ namespace BRANOBEX.Stubs
             public string DeviceId, DeviceName;
         }
 
-        class Session
-        {
-            public Account Account;
-            public string DeviceId;
-        }
-
         class Server
         {
             public string Name, Country, Slug, Ip;
@@ -110,7 +104,7 @@ namespace BRANOBEX.Stubs
         public string CurrentVersion = "1.0.10";
 
         readonly List<Account> accounts = new List<Account>();
-        readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
+        readonly Dictionary<string, Account> sessions = new Dictionary<string, Account>();
         readonly List<History> history = new List<History>();
         readonly List<Order> orders = new List<Order>();
         readonly Random random = new Random();
@@ -239,13 +233,12 @@ namespace BRANOBEX.Stubs
 
             // every other route needs a token issued by login and not logged out
             string authorization = request.Headers["Authorization"] ?? "";
-            Session session;
-            if (!authorization.StartsWith("Bearer ") || !sessions.TryGetValue(authorization.Substring(7), out session))
+            Account account;
+            if (!authorization.StartsWith("Bearer ") || !sessions.TryGetValue(authorization.Substring(7), out account))
             {
                 Reply(context, 401, false, "401 Unauthorized.", null);
                 return;
             }
-            Account account = session.Account;
 
             switch (route)
             {
@@ -286,7 +279,7 @@ namespace BRANOBEX.Stubs
                     return;
                 case "remove-account":
                     accounts.Remove(account);
-                    foreach (var token in sessions.Where(s => s.Value.Account == account).Select(s => s.Key).ToList())
+                    foreach (var token in sessions.Where(s => s.Value == account).Select(s => s.Key).ToList())
                     {
                         sessions.Remove(token);
                     }
@@ -443,7 +436,7 @@ namespace BRANOBEX.Stubs
                 });
             }
             string token = Guid.NewGuid().ToString("N");
-            sessions[token] = new Session { Account = account, DeviceId = deviceId };
+            sessions[token] = account;
             Reply(context, 200, true, "Logged in.", new { user = UserJson(account), accessToken = token });
         }
 
