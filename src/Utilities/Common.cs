@@ -1187,6 +1187,7 @@ namespace BRANOBEX.Utilities
 
                             if (response.success)
                             {                              
+                                Message = response.message;
                                 result = true;                               
                             }
                             else

@@ -140,6 +140,7 @@ namespace BRANOBEX.Views
                         Common.purchased_planName = checkPaymentObj.packageName;
                         Common.paid_amount = (decimal)checkPaymentObj.packagePrice;
                         Common.paid_amount_cny = (decimal)checkPaymentObj.packageYuanPrice;
+                        Common.expired_date = checkPaymentObj.expiredDate;
                     }
                     else
                     {
@@ -183,8 +184,8 @@ namespace BRANOBEX.Views
                         Common.purchased_planName = checkPaymentObj.packageName;
                         Common.paid_amount = (decimal)checkPaymentObj.packagePrice;
                         Common.paid_amount_cny = (decimal)checkPaymentObj.packageYuanPrice;
-                        // Unlike the PayPal/USDT branch, this overwrites transactionNo and also
-                        // sets expired_date from the internal check result.
+                        // Unlike the PayPal/USDT branch, this overwrites transactionNo with the
+                        // internal check result's.
                         Common.transactionNo = checkPaymentObj.transactionNo;
                         Common.expired_date = checkPaymentObj.expiredDate;
                     }

@@ -215,8 +215,9 @@ namespace BRANOBEX.Views
 
                     ResponseObj responseObj = JsonConvert.DeserializeObject<ResponseObj>(postrawString.ToString());
                     // The order matters here. The VPN is dropped while the token and fields are
-                    // still set, then the Home window is closed and Login opened. Session fields
-                    // are reset last, after the new window exists.
+                    // still set, then Login is created before the Home window is closed, so the
+                    // application does not shut down with its last window. Session fields are
+                    // reset last, after the new window exists.
                     if (responseObj.success == true)
                     {
                         if (!Common.IsVPNDisconnected)
@@ -224,6 +225,7 @@ namespace BRANOBEX.Views
                             Common.Disconnect_OpenVpnServer();
                         }
 
+                        Login login2 = new Login();
                         // Only the first window titled "Home" is closed. break is needed because
                         // closing changes the Windows collection during the loop.
                         foreach (Window item in Application.Current.Windows)
@@ -234,7 +236,6 @@ namespace BRANOBEX.Views
                                 break;
                             }
                         }
-                        Login login2 = new Login();
                         login2.Activate();
                         login2.Show();
 

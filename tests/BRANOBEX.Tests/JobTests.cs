@@ -233,6 +233,7 @@ namespace BRANOBEX.Tests
             User user = SignUpAndLogIn();
 
             Assert.True(Common.Request_DeleteAccount_API());
+            Assert.Equal("Account deleted.", Common.Message);
 
             ResponseObj login = PostAsLogin(Common.login, user.name, "secret");
             Assert.False(login.success);
