@@ -92,13 +92,15 @@ namespace BRANOBEX
         }
 
         /// <summary>
-        /// Tray menu "Exit" item. Removes the tray icon, then stops both background services.
+        /// Tray menu "Exit" item. Removes the tray icon, stops both background services and shuts
+        /// the application down.
         /// </summary>
         private void OnExit(object sender, EventArgs e)
         {
             _notifyIcon.Dispose();
             Common.Kill_OpenVpn_Service();
             Common.Kill_BRANOBEX_Service();
+            System.Windows.Application.Current.Shutdown();
         }
 
         private void Status_Click(object sender, EventArgs e)
@@ -129,7 +131,7 @@ namespace BRANOBEX
                     return;
                 }
                 // The icon files are read from the application directory. A missing file throws,
-                // the catch below logs it, and no login window appears.
+                // the catch below logs it and shuts the application down.
                 string currentPath = Common.Get_CurrentDirectory();
                 _notifyIcon.Icon = new System.Drawing.Icon($"{currentPath}/SOLMEREN_ico.ico");
                 _notifyIcon.Text = "SOLMEREN VPN";
@@ -147,6 +149,7 @@ namespace BRANOBEX
             {
                 // Only the message is logged; the stack trace is lost.
                 Common.Write_LogFile(ex.Message.ToString());
+                System.Windows.Application.Current.Shutdown();
 
             }
 

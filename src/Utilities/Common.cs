@@ -428,6 +428,7 @@ namespace BRANOBEX.Utilities
             ni.Visible = true;
             ni.ShowBalloonTip(2, "SOLMEREN VPN", noti, WinForms.ToolTipIcon.Info);
             System.Threading.Thread.Sleep(1000);
+            ni.Icon.Dispose();
             ni.Icon = null;
             ni.Dispose();
             WinForms.Application.DoEvents();
@@ -441,6 +442,7 @@ namespace BRANOBEX.Utilities
             ni.Visible = true;
             ni.ShowBalloonTip(2, "SOLMEREN VPN", noti , WinForms.ToolTipIcon.Info);
             System.Threading.Thread.Sleep(1000);
+            ni.Icon.Dispose();
             ni.Icon = null;
             ni.Dispose();
             WinForms.Application.DoEvents();
@@ -454,6 +456,7 @@ namespace BRANOBEX.Utilities
             ni.Visible = true;
             ni.ShowBalloonTip(2, "SOLMEREN VPN" , "Error : " + noti, WinForms.ToolTipIcon.Error);
             System.Threading.Thread.Sleep(1000);
+            ni.Icon.Dispose();
             ni.Icon = null;
             ni.Dispose();
             WinForms.Application.DoEvents();
@@ -516,6 +519,7 @@ namespace BRANOBEX.Utilities
             
             try
             {
+                IsVPNConnected = false;
                 Process[] processlist = Process.GetProcessesByName("openvpn");
                 foreach (Process process in processlist)
                 {
@@ -728,7 +732,7 @@ namespace BRANOBEX.Utilities
                                     string path = Common.Get_CurrentDirectory() + "\\";
                                     File.WriteAllText(path + filename, config);
                                     Message = response.message;
-                                    if (!Connect_OpenVpnServer_ByConfig(filename))
+                                    if (!Connect_OpenVpnServer_ByConfig(path + filename))
                                     {
                                         ErrorNotification("Failed to connect!");
                                     }
@@ -805,7 +809,7 @@ namespace BRANOBEX.Utilities
                                     string path = Common.Get_CurrentDirectory() + "\\";
                                     File.WriteAllText(path + filename, config);
                                     Message = response.message;
-                                    if (!Connect_OpenVpnServer_ByConfig(filename))
+                                    if (!Connect_OpenVpnServer_ByConfig(path + filename))
                                     {
                                         ErrorNotification("Failed to connect!");
                                     }
@@ -1000,7 +1004,7 @@ namespace BRANOBEX.Utilities
 
                                 IsVIP = profile.vip;
                                 IsPackageExpired = profile.isExpired;
-                                UserPackageType = packageObj.type;
+                                UserPackageType = packageObj?.type;
                             }
                             else
                             {

@@ -40,8 +40,7 @@ namespace BRANOBEX.ViewModels
         #region Commands
         /// <summary>
         /// These are settable so bindings can read them, but the constructor assigns every one of
-        /// them. ShowChoosePaymentViewCommand and ShowAddReferCodeViewCommand are never assigned
-        /// there and stay null.
+        /// them.
         /// </summary>
         public ICommand ShowAboutUsViewCommand { get; set; }
         public ICommand ShowAddReferCodeViewCommand { get; set; }
@@ -170,6 +169,8 @@ namespace BRANOBEX.ViewModels
             ShowPrivacyPolicyViewCommand = new ViewModelCommand(ExecutePrivacyPolicyViewCommand);
             ShowCheckUpdateViewCommand = new ViewModelCommand(ExecuteCheckUpdateViewCommand);
             ShowHotWebsiteViewCommand = new ViewModelCommand(ExecuteHotWebsiteViewCommand);
+            ShowChoosePaymentViewCommand = new ViewModelCommand(ExecuteChoosePaymentViewCommand);
+            ShowAddReferCodeViewCommand = new ViewModelCommand(ExecuteAddReferCodeViewCommand);
 
             //StartUp Page
             CurrentChildView = new ConnectServerViewModel();

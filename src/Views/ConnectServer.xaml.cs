@@ -125,9 +125,8 @@ namespace BRANOBEX.Views
             }
             else
             {
-                // The package name is read only for non-VIP users, so a VIP profile with no
-                // package never reaches this line.
-                lblSubscriptionDescr.Content = package.name + "  |";
+                // The package name is read only for non-VIP users. A null package leaves it empty.
+                lblSubscriptionDescr.Content = package?.name + "  |";
                 /*Convert remaining time from minutes*/
                 int hour_Count = 0;
 
@@ -304,10 +303,9 @@ namespace BRANOBEX.Views
                     horStackPanel.Orientation = Orientation.Horizontal;
                     serverStackPanel.Orientation = Orientation.Horizontal;
                     Image flagImage = new Image();
-                    // An invalid or relative flag URL throws here and jumps to the catch. Because
-                    // the rows are added to RecentRegionStackPanel only after the loop, the whole
-                    // list then stays empty.
-                    flagImage.Source = new BitmapImage(new Uri(serverDetailObj.flag, UriKind.Absolute));
+                    // An empty, relative or malformed flag URL leaves this row without a flag.
+                    if (Uri.TryCreate(serverDetailObj.flag, UriKind.Absolute, out Uri flagUri))
+                        flagImage.Source = new BitmapImage(flagUri);
                     flagImage.Margin = new Thickness(0, 5, 10, 0);
                     flagImage.Width = 45;
                     flagImage.Height = 45;

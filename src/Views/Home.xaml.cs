@@ -380,13 +380,13 @@ namespace BRANOBEX.Views
         }
 
         /// <summary>
-        /// The value is not negated back, so 120.0 converted and returned stays -120.0.
+        /// The value is negated back, so 120.0 converted and returned is 120.0 again.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value is Double)
             {
-                return (Double)value;
+                return -(Double)value;
             }
             return value;
         }

@@ -208,10 +208,9 @@ namespace BRANOBEX.Views
                     string country = serverDetailObj.country;
 
                     Image imgFlag = new Image();
-                    // The flag must be an absolute URI, or the Uri constructor throws. That
-                    // exception stops the whole loop and is only logged, so any rows after it are
-                    // never shown.
-                    imgFlag.Source = new BitmapImage(new Uri(serverDetailObj.flag, UriKind.Absolute));
+                    // A flag that is not an absolute URI leaves this row without a flag.
+                    if (Uri.TryCreate(serverDetailObj.flag, UriKind.Absolute, out Uri flagUri))
+                        imgFlag.Source = new BitmapImage(flagUri);
                     imgFlag.Margin = new Thickness(25, 15, 20, 0);
                     imgFlag.Width = 60;
                     imgFlag.Height = 60;
@@ -279,13 +278,15 @@ namespace BRANOBEX.Views
                     #endregion
                 }
                 // Rows are built into a detached panel and attached in one step. If an exception
-                // occurs earlier, nothing is added.
+                // occurs earlier, nothing is added and the message is shown.
                 this.LeftRegionStackPanel.Children.Add(mainStackPanel);
             }
             catch (Exception ex)
             {
                 Common.Message = ex.Message;
                 Common.Write_LogFile(Common.Message);
+                this.lblMessage.Content = Common.Message;
+                this.lblMessage.Visibility = Visibility.Visible;
             }
         }
     }

@@ -48,8 +48,8 @@ namespace BRANOBEX.Views
         }
         private void Bind_UserProfile(UserProfileObj userProfile)
         {
-            // The package is only read in the non-VIP branch. A VIP user with a null package still
-            // binds, but a non-VIP user with a null package throws on package.name.
+            // The package is only read in the non-VIP branch. A null package leaves the package
+            // name empty.
             PackageObj package = new PackageObj();
             package = userProfile.package;
             txtUserId.Text = "ID : " + Common.UserAccountId;
@@ -62,7 +62,7 @@ namespace BRANOBEX.Views
             }
             else
             {
-                lblPackageName.Content = package.name;
+                lblPackageName.Content = package?.name;
             }
             // remainingTime is in minutes. TotalHours is cast so hours are not capped at 24, for
             // example 1565 minutes gives "26 hr: 5 min". Minutes is the remainder from 0 to 59.
@@ -339,7 +339,7 @@ namespace BRANOBEX.Views
                 systemType_txt.Margin = new Thickness(20, 0, 0, 0);
                 systemType_txt.Foreground = new SolidColorBrush(title_color);
                 systemType_txt.FontSize = 12;
-                deviceName_txt.Width = 230;
+                systemType_txt.Width = 230;
                 systemType_txt.FontWeight = FontWeights.Bold;
 
                 //removeBtn

@@ -8,6 +8,7 @@ using System.Text;
 using BRANOBEX.Models;
 using BRANOBEX.Stubs;
 using BRANOBEX.Utilities;
+using BRANOBEX.ViewModels;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -110,6 +111,18 @@ namespace BRANOBEX.Tests
         }
 
         #endregion
+
+        [Fact]
+        public void Home_StartsOnConnectPage_AndEachCommandShowsItsPage()
+        {
+            var home = new HomeViewModel();
+            Assert.IsType<ConnectServerViewModel>(home.CurrentChildView);
+
+            home.ShowChoosePaymentViewCommand.Execute(null);
+            Assert.IsType<ChoosePaymentViewModel>(home.CurrentChildView);
+            home.ShowAddReferCodeViewCommand.Execute(null);
+            Assert.IsType<AddReferCodeViewModel>(home.CurrentChildView);
+        }
 
         [Fact]
         public void Inbox_ShowsTheServersAnnouncements()
