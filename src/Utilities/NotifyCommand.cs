@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using System.Windows.Forms;
-using NotifyIconCommand = System.Windows.Forms.NotifyIcon;
 
 namespace BRANOBEX.Utilities
 {
@@ -32,9 +31,9 @@ namespace BRANOBEX.Utilities
 
     public class NotifyCommand : NotifyBaseCommand
     {
-        private readonly NotifyIconCommand _notifyIcon;
+        private readonly NotifyIcon _notifyIcon;
 
-        public NotifyCommand(NotifyIconCommand notifyIcon)
+        public NotifyCommand(NotifyIcon notifyIcon)
         {
             _notifyIcon = notifyIcon;
         }
