@@ -136,7 +136,7 @@ namespace BRANOBEX.ViewModels
 
         private void ExecuteFavoritesViewCommand(object obj)
         {
-            CurrentChildView = new FavoirtesViewModel();
+            CurrentChildView = new FavoritesViewModel();
         }
 
         private void ExecutePrivacyPolicyViewCommand(object obj)

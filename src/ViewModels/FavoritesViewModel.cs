@@ -5,9 +5,9 @@ namespace BRANOBEX.ViewModels
     /// <summary>
     /// Empty page model; it exists only so the view can pick its template.
     /// </summary>
-    public class FavoirtesViewModel : ViewModelBase
+    public class FavoritesViewModel : ViewModelBase
     {
-        public FavoirtesViewModel() { 
+        public FavoritesViewModel() { 
         }
 
     }
