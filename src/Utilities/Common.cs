@@ -1276,7 +1276,7 @@ namespace BRANOBEX.Utilities
             return result;         
         }
 
-        public static List<AnnouncementObj> Reqest_GetAnnouncement_API() { 
+        public static List<AnnouncementObj> Request_GetAnnouncement_API() { 
             List<AnnouncementObj> allannlist = new List<AnnouncementObj>();
             string url = API_SERVER + API_BASE + Common.announcement;
             try

@@ -18,7 +18,7 @@ namespace BRANOBEX.Views
         public Inbox()
         {
             InitializeComponent();
-            var announcementlist = Common.Reqest_GetAnnouncement_API();
+            var announcementlist = Common.Request_GetAnnouncement_API();
 
             Bind_Announcements(announcementlist);
         }

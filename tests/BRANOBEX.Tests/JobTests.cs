@@ -127,7 +127,7 @@ namespace BRANOBEX.Tests
         [Fact]
         public void Inbox_ShowsTheServersAnnouncements()
         {
-            var announcements = Common.Reqest_GetAnnouncement_API();
+            var announcements = Common.Request_GetAnnouncement_API();
 
             Assert.NotEmpty(announcements);
             Assert.Contains(announcements, a => a.title == "Welcome" && !string.IsNullOrEmpty(a.body));
@@ -325,7 +325,7 @@ namespace BRANOBEX.Tests
             Common.API_SERVER = "http://127.0.0.1:" + StubServerFixture.FreePort();
             Common.Message = "";
 
-            Assert.Empty(Common.Reqest_GetAnnouncement_API());
+            Assert.Empty(Common.Request_GetAnnouncement_API());
             Assert.NotEqual("", Common.Message);
             Assert.Contains(Common.Message, LogFiles());
         }
