@@ -226,19 +226,19 @@ namespace BRANOBEX.Utilities
         public static int paymentmethod_usdt = 5;
 
         // not for data sending
-        public static string paymentmethoddesr_paypal = "PayPal";
+        public static string paymentmethoddescr_paypal = "PayPal";
 
         // not for data sending
-        public static string paymentmethoddesr_alipay = "AliPay";
+        public static string paymentmethoddescr_alipay = "AliPay";
 
         // not for data sending
-        public static string paymentmethoddesr_wechatpay = "Wechat Pay";
+        public static string paymentmethoddescr_wechatpay = "Wechat Pay";
 
         // not for data sending
-        public static string paymentmethoddesr_applepay = "Apple Pay";
+        public static string paymentmethoddescr_applepay = "Apple Pay";
 
         // not for data sending
-        public static string paymentmethoddesr_usdt = "USDT";
+        public static string paymentmethoddescr_usdt = "USDT";
 
         #endregion
 

@@ -23,20 +23,20 @@ namespace BRANOBEX.Views
                 // empty.
                 if (Utilities.Common.paymentmethod == 1)
                 {
-                    lblPaymentMethod.Content =Utilities.Common.paymentmethoddesr_paypal;
+                    lblPaymentMethod.Content =Utilities.Common.paymentmethoddescr_paypal;
                 }else if (Utilities.Common.paymentmethod == 2)
                 {
-                    lblPaymentMethod.Content = Utilities.Common.paymentmethoddesr_alipay;
+                    lblPaymentMethod.Content = Utilities.Common.paymentmethoddescr_alipay;
                 }
                 else if (Utilities.Common.paymentmethod == 3)
                 {
-                    lblPaymentMethod.Content =Utilities.Common.paymentmethoddesr_wechatpay;
+                    lblPaymentMethod.Content =Utilities.Common.paymentmethoddescr_wechatpay;
                 }else if (Utilities.Common.paymentmethod == 4)
                 {
-                    lblPaymentMethod.Content = Utilities.Common.paymentmethoddesr_applepay;
+                    lblPaymentMethod.Content = Utilities.Common.paymentmethoddescr_applepay;
                 }else if (Utilities.Common.paymentmethod == 5)
                 {
-                    lblPaymentMethod.Content =Utilities.Common.paymentmethoddesr_usdt;
+                    lblPaymentMethod.Content =Utilities.Common.paymentmethoddescr_usdt;
                 }
                 lblSelectedPlan.Content = Utilities.Common.purchased_planName;
                 lblExpireDate.Content = Utilities.Common.expired_date;
