@@ -21,20 +21,20 @@ namespace BRANOBEX.Views
                 PaymentErrorPanel.Visibility = Visibility.Hidden;
                 // Codes 1 to 5 each pick a label text; any other value leaves lblPaymentMethod
                 // empty.
-                if (Utilities.Common.paymentmethod == 1)
+                if (Utilities.Common.paymentmethod == Utilities.Common.paymentmethod_paypal)
                 {
                     lblPaymentMethod.Content =Utilities.Common.paymentmethoddescr_paypal;
-                }else if (Utilities.Common.paymentmethod == 2)
+                }else if (Utilities.Common.paymentmethod == Utilities.Common.paymentmethod_alipay)
                 {
                     lblPaymentMethod.Content = Utilities.Common.paymentmethoddescr_alipay;
                 }
-                else if (Utilities.Common.paymentmethod == 3)
+                else if (Utilities.Common.paymentmethod == Utilities.Common.paymentmethod_wechatpay)
                 {
                     lblPaymentMethod.Content =Utilities.Common.paymentmethoddescr_wechatpay;
-                }else if (Utilities.Common.paymentmethod == 4)
+                }else if (Utilities.Common.paymentmethod == Utilities.Common.paymentmethod_applepay)
                 {
                     lblPaymentMethod.Content = Utilities.Common.paymentmethoddescr_applepay;
-                }else if (Utilities.Common.paymentmethod == 5)
+                }else if (Utilities.Common.paymentmethod == Utilities.Common.paymentmethod_usdt)
                 {
                     lblPaymentMethod.Content =Utilities.Common.paymentmethoddescr_usdt;
                 }
