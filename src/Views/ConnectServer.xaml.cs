@@ -128,7 +128,7 @@ namespace BRANOBEX.Views
                 // The package name is read only for non-VIP users. A null package leaves it empty.
                 lblSubscriptionDescr.Content = package?.name + "  |";
                 /*Convert remaining time from minutes*/
-                int hour_Count = 0;
+                int minute_Count = 0;
 
                 int remainingTimeInMinutes = userProfile.remainingTime;
 
@@ -144,14 +144,14 @@ namespace BRANOBEX.Views
                 // which equals time.Minutes for any value under 60.
                 if (hours > 0 || days > 0)
                 {
-                    hour_Count = time.Minutes;
+                    minute_Count = time.Minutes;
                 }
                 else
                 {
-                    hour_Count = remainingTimeInMinutes;
+                    minute_Count = remainingTimeInMinutes;
                 }
 
-                lblRemainingtime.Content = days.ToString() + " day : " + hours.ToString() + " hr : " + hour_Count.ToString() + " min";
+                lblRemainingtime.Content = days.ToString() + " day : " + hours.ToString() + " hr : " + minute_Count.ToString() + " min";
             }
         }
 

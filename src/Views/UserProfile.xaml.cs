@@ -36,14 +36,14 @@ namespace BRANOBEX.Views
             ShowDevicesList = true;
             InitializeComponent();
 
-            UserProfileObj UserProfile = new UserProfileObj();
+            UserProfileObj userProfile = new UserProfileObj();
             // This blocks the UI thread until the profile request returns. On null the labels stay
             // empty, and the edit and device controls still work on their own.
-            UserProfile = Common.Request_UserProfile_API();
+            userProfile = Common.Request_UserProfile_API();
 
-            if (UserProfile != null)
+            if (userProfile != null)
             {
-                Bind_UserProfile(UserProfile);
+                Bind_UserProfile(userProfile);
             }
         }
         private void Bind_UserProfile(UserProfileObj userProfile)
@@ -112,7 +112,7 @@ namespace BRANOBEX.Views
         {
              // Same pattern as the password update: the result is ignored and Common.Message is
              // shown. The edit panel is hidden and the field cleared whatever the outcome.
-             bool isPasswordChanged = Common.Request_ChangeEmail_API(txtEmail.Text.ToString());
+             bool isEmailChanged = Common.Request_ChangeEmail_API(txtEmail.Text.ToString());
             lblProfileMessage.Visibility = Visibility.Visible;
             lblProfileMessage.Text = Common.Message;
             EmailBtnPanel.Visibility = Visibility.Hidden;
@@ -225,7 +225,7 @@ namespace BRANOBEX.Views
                             Common.Disconnect_OpenVpnServer();
                         }
 
-                        Login login2 = new Login();
+                        Login login = new Login();
                         // Only the first window titled "Home" is closed. break is needed because
                         // closing changes the Windows collection during the loop.
                         foreach (Window item in Application.Current.Windows)
@@ -236,8 +236,8 @@ namespace BRANOBEX.Views
                                 break;
                             }
                         }
-                        login2.Activate();
-                        login2.Show();
+                        login.Activate();
+                        login.Show();
 
                         Common.ResetFields_ForLogout();
                         isSuccess = true;
@@ -390,12 +390,12 @@ namespace BRANOBEX.Views
                 // devices follow, so none appears after the last one.
                 if(iCount < devicesList.Count)
                 {
-                    Rectangle ectangle = new Rectangle();
-                    ectangle.HorizontalAlignment = HorizontalAlignment.Stretch;
-                    ectangle.Fill = new SolidColorBrush(line_color);
-                    ectangle.Height = 2;
-                    ectangle.Margin = new Thickness(20, 10, 20, 0);
-                    ListStackPanel.Children.Add(ectangle);
+                    Rectangle rectangle = new Rectangle();
+                    rectangle.HorizontalAlignment = HorizontalAlignment.Stretch;
+                    rectangle.Fill = new SolidColorBrush(line_color);
+                    rectangle.Height = 2;
+                    rectangle.Margin = new Thickness(20, 10, 20, 0);
+                    ListStackPanel.Children.Add(rectangle);
                 }
                
 
