@@ -127,14 +127,14 @@ namespace BRANOBEX
                     // and a non-JSON body makes JToken.Parse throw into the catch below.
                     string result = response.Content.ReadAsStringAsync().Result;
                     JToken resObj = JToken.Parse(result);
-                    ResponseObj responseData = JsonConvert.DeserializeObject<ResponseObj>(resObj.ToString());
+                    ResponseObj responseObj = JsonConvert.DeserializeObject<ResponseObj>(resObj.ToString());
                     // Login needs both success and data. A success flag without data takes the
                     // message branch, and a null message throws into the catch.
-                    if (responseData.success == true && responseData.data != null)
+                    if (responseObj.success == true && responseObj.data != null)
                     {
-                        ResponseData responseObj = responseData.data;
-                        User userObj = responseObj.user;
-                        Common.accessToken = responseObj.accessToken;
+                        ResponseData responseData = responseObj.data;
+                        User userObj = responseData.user;
+                        Common.accessToken = responseData.accessToken;
                         Common.IsAlreadyAuthenticated = true;
                         Common.IsAllowedConnection = Common.Can_Connect_BRANOBEXServer();
                         Common.UserId = userObj.id;
@@ -153,7 +153,7 @@ namespace BRANOBEX
                     }
                     else
                     {
-                        lblLogInMessage.Text = responseData.message.ToString();
+                        lblLogInMessage.Text = responseObj.message.ToString();
                         lblLogInMessage.Visibility = Visibility.Visible;
                     }
                 }
@@ -215,17 +215,17 @@ namespace BRANOBEX
                     response = http.PostAsync(requestUrl, postBody).Result;  // Blocking call!
                     string result = response.Content.ReadAsStringAsync().Result;
                     JToken resObj = JToken.Parse(result);
-                    ResponseObj responseData = JsonConvert.DeserializeObject<ResponseObj>(resObj.ToString());
+                    ResponseObj responseObj = JsonConvert.DeserializeObject<ResponseObj>(resObj.ToString());
                     // Both branches show the server's message. Only the condition differs.
-                    if (responseData.success == true && responseData.data != null)
+                    if (responseObj.success == true && responseObj.data != null)
                     {
-                        lblSignUpMessage.Text = responseData.message.ToString();
+                        lblSignUpMessage.Text = responseObj.message.ToString();
                         lblSignUpMessage.Visibility = Visibility.Visible;
                         
                     }
                     else
                     {
-                        lblSignUpMessage.Text = responseData.message.ToString();
+                        lblSignUpMessage.Text = responseObj.message.ToString();
                         lblSignUpMessage.Visibility = Visibility.Visible;
                     }
                 }
