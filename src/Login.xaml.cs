@@ -94,10 +94,8 @@ namespace BRANOBEX
             }
             string requestUrl = Common.API_SERVER + Common.API_BASE + Common.login;
             
-            string method = Common.POST;
             string deviceId =  Common.GetProcessorID();  
             string deviceName = Common.GetDeviceName();
-            string password = txtPassword.Password.ToString();
             UserObj userReg = new UserObj();
             userReg.name = txtUserName.Text.ToString();
             userReg.osType = 3;

@@ -321,22 +321,17 @@ namespace BRANOBEX.Utilities
         }
 
         public static string GetDeviceName() {
-            string strName = System.Environment.MachineName;
-            return strName;
+            return System.Environment.MachineName;
         }
 
         public static byte[] Get_AES_PublicKeyByte()
         {
-            byte[] bytes = new byte[0];
-            bytes = Encoding.UTF8.GetBytes(AESPublicKey);
-            return bytes;
+            return Encoding.UTF8.GetBytes(AESPublicKey);
         }
 
         public static byte[] Get_AES_IVKeyByte()
         {
-            byte[] bytes = new byte[0];
-            bytes = Encoding.UTF8.GetBytes(AESIVKey);
-            return bytes;
+            return Encoding.UTF8.GetBytes(AESIVKey);
         }
 
         public static string GET_AES_DecryptedString(string cipherText)

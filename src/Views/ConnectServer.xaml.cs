@@ -29,14 +29,12 @@ namespace BRANOBEX.Views
             InitializeComponent();
 
             /*Check IsReferCode*/
-            UserProfileObj userProfile = new UserProfileObj();
             // The whole screen is populated only when a profile comes back. Otherwise all controls
             // keep their XAML defaults.
-            userProfile = Common.Request_UserProfile_API();
+            UserProfileObj userProfile = Common.Request_UserProfile_API();
             if (userProfile != null)
             {
-                HomeObj homeDetail = new HomeObj();
-                homeDetail = Common.Request_Home_API();
+                HomeObj homeDetail = Common.Request_Home_API();
                 if (homeDetail != null)
                 {
                    ShowOrHideReferCode(homeDetail);
@@ -114,8 +112,7 @@ namespace BRANOBEX.Views
 
         private void Bind_Subscription(UserProfileObj userProfile)
         {
-            PackageObj package = new PackageObj();
-            package = userProfile.package;
+            PackageObj package = userProfile.package;
 
             /*Check IsViP*/
             if (Common.IsVIP)

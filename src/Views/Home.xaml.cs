@@ -282,11 +282,6 @@ namespace BRANOBEX.Views
         public void Request_LogOut()
         {
             string BaseUrl = Common.API_SERVER + Common.API_BASE + Common.logout;
-            string requestMethod = Common.POST;
-
-            string guid = Common.GetProcessorID();
-            string deviceName = Common.GetDeviceName();
-
             UserObj user_obj = new UserObj();
 
             user_obj.deviceId = Common.GetProcessorID();

@@ -21,10 +21,7 @@ namespace BRANOBEX.Views
         public PurchasePackage()
         {
             InitializeComponent();
-            List<PurchasePackageObj> lstPackageList = new List<PurchasePackageObj>();
-            // The empty list made on the previous line is replaced at once by this result, so only
-            // a null check is needed here.
-            lstPackageList = Common.Request_GetAllPackages_API();
+            List<PurchasePackageObj> lstPackageList = Common.Request_GetAllPackages_API();
             if (lstPackageList != null)
             {
                 this.Bind_Packages(lstPackageList);

@@ -73,8 +73,7 @@ namespace BRANOBEX.Views
             }
             catch (Exception ex)
             {
-                var message = ex.Message;
-                this.lblMessage.Content = message;
+                this.lblMessage.Content = ex.Message;
                 this.lblMessage.Visibility = Visibility.Visible;
             }
         }

@@ -36,10 +36,9 @@ namespace BRANOBEX.Views
             ShowDevicesList = true;
             InitializeComponent();
 
-            UserProfileObj userProfile = new UserProfileObj();
             // This blocks the UI thread until the profile request returns. On null the labels stay
             // empty, and the edit and device controls still work on their own.
-            userProfile = Common.Request_UserProfile_API();
+            UserProfileObj userProfile = Common.Request_UserProfile_API();
 
             if (userProfile != null)
             {
@@ -50,8 +49,7 @@ namespace BRANOBEX.Views
         {
             // The package is only read in the non-VIP branch. A null package leaves the package
             // name empty.
-            PackageObj package = new PackageObj();
-            package = userProfile.package;
+            PackageObj package = userProfile.package;
             txtUserId.Text = "ID : " + Common.UserAccountId;
             txtUserName.Text = Common.UserName;
             txtEmail.Text = "";
@@ -179,12 +177,6 @@ namespace BRANOBEX.Views
         {
             bool isSuccess = false;
             string API_URL = Common.API_SERVER + Common.API_BASE + Common.logout;
-            string Method = Common.POST;
-
-            //UDID processor ID and device name
-            string processorID = Common.GetProcessorID();
-            string deviceName = Common.GetDeviceName();
-
             //request body
             UserObj userobj = new UserObj();
             // The deviceId sent is the processor ID, which must match how this machine was
@@ -269,8 +261,7 @@ namespace BRANOBEX.Views
         private void GoToDevicesBtn_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if(ShowDevicesList) {
-                List<DeviceObj> devicesList = new List<DeviceObj>();
-                devicesList = Common.Request_GetCurrentDevices_API();
+                List<DeviceObj> devicesList = Common.Request_GetCurrentDevices_API();
                 if (devicesList != null)
                 {
                     ShowDevicesList = false;
@@ -412,8 +403,7 @@ namespace BRANOBEX.Views
         /// </summary>
         private void Refresh_CurrentDevicesList()
         {
-            List<DeviceObj> devicesList = new List<DeviceObj>();
-            devicesList = Common.Request_GetCurrentDevices_API();
+            List<DeviceObj> devicesList = Common.Request_GetCurrentDevices_API();
                 if (devicesList != null)
             {
                 DevicePanel.Children.Clear();
