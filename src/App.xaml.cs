@@ -148,7 +148,7 @@ namespace BRANOBEX
             catch (Exception ex)
             {
                 // Only the message is logged; the stack trace is lost.
-                Common.Write_LogFile(ex.Message.ToString());
+                Common.Write_LogFile(ex.Message);
                 System.Windows.Application.Current.Shutdown();
 
             }

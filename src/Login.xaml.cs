@@ -80,13 +80,13 @@ namespace BRANOBEX
             lblLogInMessage.Visibility = Visibility.Hidden;
             lblSignUpMessage.Visibility = Visibility.Hidden;
             
-            if(string.IsNullOrEmpty(txtUserName.Text.ToString()))
+            if(string.IsNullOrEmpty(txtUserName.Text))
             {
                 lblLogInMessage.Text = "UserName can't be null!";
                 lblLogInMessage.Visibility = Visibility.Visible;
                 return;
             }
-            else if (string.IsNullOrEmpty(txtPassword.Password.ToString()))
+            else if (string.IsNullOrEmpty(txtPassword.Password))
             {
                 lblLogInMessage.Text = "Password can't be null!";
                 lblLogInMessage.Visibility = Visibility.Visible;
@@ -97,11 +97,11 @@ namespace BRANOBEX
             string deviceId =  Common.GetProcessorID();  
             string deviceName = Common.GetDeviceName();
             UserObj userReg = new UserObj();
-            userReg.name = txtUserName.Text.ToString();
+            userReg.name = txtUserName.Text;
             userReg.osType = 3;
             userReg.deviceName = deviceName;
             userReg.deviceId = deviceId;
-            userReg.password=txtPassword.Password.ToString();
+            userReg.password=txtPassword.Password;
             var json = JsonConvert.SerializeObject(userReg);
             var http = new HttpClient();
             http.BaseAddress = new Uri(requestUrl);
@@ -158,8 +158,8 @@ namespace BRANOBEX
                 catch (Exception ex)
                 {
                     // The same exception text is shown to the user and written to the log file.
-                    lblLogInMessage.Text = ex.Message.ToString();
-                    Common.Write_LogFile(ex.Message.ToString());
+                    lblLogInMessage.Text = ex.Message;
+                    Common.Write_LogFile(ex.Message);
                     lblLogInMessage.Visibility = Visibility.Visible;
                 }
             }
@@ -173,13 +173,13 @@ namespace BRANOBEX
         {
             lblLogInMessage.Visibility = Visibility.Hidden;
             lblSignUpMessage.Visibility = Visibility.Hidden;
-            if (string.IsNullOrEmpty(txtNewUserName.Text.ToString()))
+            if (string.IsNullOrEmpty(txtNewUserName.Text))
             {
                 lblSignUpMessage.Text = "UserName can't be null!";
                 lblSignUpMessage.Visibility = Visibility.Visible;
                 return;
             }
-            else if (string.IsNullOrEmpty(txtNewPassword.Password.ToString()))
+            else if (string.IsNullOrEmpty(txtNewPassword.Password))
             {
                 lblSignUpMessage.Text = "Password can't be null!";
                 lblSignUpMessage.Visibility = Visibility.Visible;
@@ -188,13 +188,13 @@ namespace BRANOBEX
             string requestUrl = Common.API_SERVER + Common.API_BASE + Common.register;
            
             // The refer code is optional; an empty or blank box is sent as an empty string.
-            string referCode = txtReferCode.Text.Trim().ToString();
+            string referCode = txtReferCode.Text.Trim();
             UserObj userReg = new UserObj();
-            userReg.name = txtNewUserName.Text.ToString();
+            userReg.name = txtNewUserName.Text;
             userReg.osType = 3;
             userReg.deviceName = Common.GetDeviceName();
             userReg.deviceId = Common.GetProcessorID();
-            userReg.password = txtNewPassword.Password.ToString();
+            userReg.password = txtNewPassword.Password;
             userReg.referCode = referCode;
             var json = JsonConvert.SerializeObject(userReg);
             var http = new HttpClient();
@@ -229,8 +229,8 @@ namespace BRANOBEX
                 }
                 catch (Exception ex)
                 {
-                    lblSignUpMessage.Text = ex.Message.ToString();
-                    Common.Write_LogFile(ex.Message.ToString());
+                    lblSignUpMessage.Text = ex.Message;
+                    Common.Write_LogFile(ex.Message);
                     lblSignUpMessage.Visibility = Visibility.Visible;
                 }
             }

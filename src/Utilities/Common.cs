@@ -370,7 +370,7 @@ namespace BRANOBEX.Utilities
             string path = "";
             string devMode = ConfigurationManager.AppSettings["DevelopmentMode"];
             
-            if (devMode.ToLower().ToString() == "on")
+            if (devMode.ToLower() == "on")
             {
                 path = Environment.CurrentDirectory;
                 openvpn_servicepath = Directory.GetParent(path).Parent.FullName;
@@ -404,7 +404,7 @@ namespace BRANOBEX.Utilities
             string openvpn_servicepath = "";
             string path = "";
             string devMode = ConfigurationManager.AppSettings["DevelopmentMode"];
-            if (devMode.ToLower().ToString() == "on")
+            if (devMode.ToLower() == "on")
             {
                 path = Environment.CurrentDirectory;
                 openvpn_servicepath = Directory.GetParent(path).Parent.FullName;
@@ -545,7 +545,7 @@ namespace BRANOBEX.Utilities
                 return IsVPNConnected;
             }
             catch (Exception ex) {
-                Message = ex.Message.ToString();
+                Message = ex.Message;
                 return IsVPNConnected;
             }
         }
@@ -568,7 +568,7 @@ namespace BRANOBEX.Utilities
                 return disconnect;
             }
             catch (Exception ex) {
-                Message = ex.Message.ToString();
+                Message = ex.Message;
                 Write_LogFile(Message);
                 return disconnect;
             }
@@ -586,7 +586,7 @@ namespace BRANOBEX.Utilities
                 return iskill;
             }
             catch (Exception ex) {
-                Message = ex.Message.ToString();
+                Message = ex.Message;
                 Write_LogFile(Message);
                 return false;
             }
@@ -606,7 +606,7 @@ namespace BRANOBEX.Utilities
                 return iskilled;
             }
             catch (Exception ex) {
-                Message = ex.Message.ToString();
+                Message = ex.Message;
                 return iskilled;
             }
         }
@@ -625,7 +625,7 @@ namespace BRANOBEX.Utilities
                 return iskilled;
             }
             catch (Exception ex) {
-                Message = ex.Message.ToString();
+                Message = ex.Message;
                 return iskilled;
             }
         }
@@ -934,7 +934,7 @@ namespace BRANOBEX.Utilities
             }
             catch (Exception ex)
             {
-                Message = ex.Message.ToString();
+                Message = ex.Message;
                 Write_LogFile(Message);
                 IsVPNConnected = false;
                 return IsVPNConnected;

@@ -34,9 +34,9 @@ namespace BRANOBEX.Views
         /// </summary>
         private void BtnAddReferCode_Click(object sender, RoutedEventArgs e)
         {
-            if (!string.IsNullOrEmpty(txtReferCode.Text.ToString()))
+            if (!string.IsNullOrEmpty(txtReferCode.Text))
             {
-                Common.Request_AddReferCode_API(txtReferCode.Text.Trim().ToString());
+                Common.Request_AddReferCode_API(txtReferCode.Text.Trim());
                 // Shows whatever Common.Message holds once the request call returns.
                 lblMessage.Text = Common.Message;
                 lblMessage.Visibility = Visibility.Visible;

@@ -341,7 +341,7 @@ namespace BRANOBEX.Views
                 {
                     // Network, timeout and parse failures all end here. The user stays on this
                     // window and stays signed in.
-                    Common.Message = ex.Message.ToString();
+                    Common.Message = ex.Message;
                     Common.ErrorNotification(Common.Message);
                 }
             }

@@ -19,7 +19,7 @@ namespace BRANOBEX.Views
             // The query text is escaped, so spaces and symbols reach the search engine intact.
             // Empty text opens a search with no query. Process.Start opens the URL with the
             // default browser registered for it.
-            System.Diagnostics.Process.Start("https://www.google.com/search?q=" + Uri.EscapeDataString(this.txtSearch.Text.ToString()));
+            System.Diagnostics.Process.Start("https://www.google.com/search?q=" + Uri.EscapeDataString(this.txtSearch.Text));
         }
         private void Imgnetflix_MouseDown(object sender, MouseButtonEventArgs e)
         {

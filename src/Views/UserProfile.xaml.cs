@@ -93,7 +93,7 @@ namespace BRANOBEX.Views
         {
             // The returned flag is not used. The message label always shows Common.Message, which
             // the request is expected to set for both success and failure.
-            bool isPasswordChanged = Common.Request_ChangePassword_API(txtPassword.Password.ToString());
+            bool isPasswordChanged = Common.Request_ChangePassword_API(txtPassword.Password);
             lblProfileMessage.Visibility = Visibility.Visible;
             lblProfileMessage.Text = Common.Message;
             PasswordBtnPanel.Visibility = Visibility.Hidden;
@@ -110,7 +110,7 @@ namespace BRANOBEX.Views
         {
              // Same pattern as the password update: the result is ignored and Common.Message is
              // shown. The edit panel is hidden and the field cleared whatever the outcome.
-             bool isEmailChanged = Common.Request_ChangeEmail_API(txtEmail.Text.ToString());
+             bool isEmailChanged = Common.Request_ChangeEmail_API(txtEmail.Text);
             lblProfileMessage.Visibility = Visibility.Visible;
             lblProfileMessage.Text = Common.Message;
             EmailBtnPanel.Visibility = Visibility.Hidden;
@@ -246,7 +246,7 @@ namespace BRANOBEX.Views
                 }
                 catch (Exception ex)
                 {
-                    Common.Message = ex.Message.ToString();
+                    Common.Message = ex.Message;
                     isSuccess = false;
                     return isSuccess;
                 }
