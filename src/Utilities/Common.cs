@@ -644,7 +644,7 @@ namespace BRANOBEX.Utilities
 
         public static bool Can_Connect_BRANOBEXServer()
         {
-            string url = API_SERVER + API_BASE + connectserver; ;
+            string url = API_SERVER + API_BASE + connectserver;
             try
             {
                 HttpWebRequest webRequest = WebRequest.CreateHttp(url);

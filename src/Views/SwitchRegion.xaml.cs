@@ -265,7 +265,7 @@ namespace BRANOBEX.Views
                     border.CornerRadius = new CornerRadius(15, 15, 15, 15);
                     border.BorderThickness = new Thickness(0.1);
                     border.Margin = new Thickness(15, 0, 15, 0);
-                    border.BorderBrush = new SolidColorBrush(solmeren_blackcolor); ;
+                    border.BorderBrush = new SolidColorBrush(solmeren_blackcolor);
 
                     rightStackPanel.Children.Add(imgFlag);
                     rightStackPanel.Children.Add(tbCountryName);
